@@ -7,6 +7,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using IniFiles;
+using Localization;
 using VDeviceComm;
 
 namespace G3Configurator
@@ -726,55 +728,55 @@ namespace G3Configurator
             bool? result = dlg.ShowDialog();
             if (result == true)
             {
-                LcdConfig cfg = new LcdConfig(dlg.FileName);
+                IniFile cfg = new IniFile(dlg.FileName);
 
-                text_ServerIpAddr.Text = cfg.GetValue(Constants.FILE_SECTION, FileKeys.SERVER_IP_ADDR, Constants.DEFAULT_SERVER_IP_ADDR);
-                text_Param1.Text = cfg.GetValue(Constants.FILE_SECTION, FileKeys.PARAM1, Constants.DEFAULT_VALUE);
-                text_Param2.Text = cfg.GetValue(Constants.FILE_SECTION, FileKeys.PARAM2, Constants.DEFAULT_VALUE);
-                text_Param3.Text = cfg.GetValue(Constants.FILE_SECTION, FileKeys.PARAM3, Constants.DEFAULT_VALUE);
-                text_Param4.Text = cfg.GetValue(Constants.FILE_SECTION, FileKeys.PARAM4, Constants.DEFAULT_VALUE);
-                combobox_Realtime_current.Text = cfg.GetValue(Constants.FILE_SECTION, FileKeys.REALTIME_CURRENT, Constants.DEFAULT_REALTIME);
-                combobox_ReportTime_current.Text = cfg.GetValue(Constants.FILE_SECTION, FileKeys.REPORT_TIME_CURRENT, Constants.DEFAULT_SELECTION);
-                text_DeviceId_current.Text = cfg.GetValue(Constants.FILE_SECTION, FileKeys.DEVICE_ID_CURRENT, Constants.DEFAULT_DEVICE_ID).ToUpper();
+                text_ServerIpAddr.Text = cfg.ReadValue(Constants.FILE_SECTION, FileKeys.SERVER_IP_ADDR, Constants.DEFAULT_SERVER_IP_ADDR);
+                text_Param1.Text = cfg.ReadValue(Constants.FILE_SECTION, FileKeys.PARAM1, Constants.DEFAULT_VALUE);
+                text_Param2.Text = cfg.ReadValue(Constants.FILE_SECTION, FileKeys.PARAM2, Constants.DEFAULT_VALUE);
+                text_Param3.Text = cfg.ReadValue(Constants.FILE_SECTION, FileKeys.PARAM3, Constants.DEFAULT_VALUE);
+                text_Param4.Text = cfg.ReadValue(Constants.FILE_SECTION, FileKeys.PARAM4, Constants.DEFAULT_VALUE);
+                combobox_Realtime_current.Text = cfg.ReadValue(Constants.FILE_SECTION, FileKeys.REALTIME_CURRENT, Constants.DEFAULT_REALTIME);
+                combobox_ReportTime_current.Text = cfg.ReadValue(Constants.FILE_SECTION, FileKeys.REPORT_TIME_CURRENT, Constants.DEFAULT_SELECTION);
+                text_DeviceId_current.Text = cfg.ReadValue(Constants.FILE_SECTION, FileKeys.DEVICE_ID_CURRENT, Constants.DEFAULT_DEVICE_ID).ToUpper();
                 int index = 0;
-                int.TryParse(cfg.GetValue(Constants.FILE_SECTION, FileKeys.INIT_PRINT_CURRENT, Constants.DEFAULT_SLOT), out index);
+                int.TryParse(cfg.ReadValue(Constants.FILE_SECTION, FileKeys.INIT_PRINT_CURRENT, Constants.DEFAULT_SLOT), out index);
                 comboBox_InitPrint_current.SelectedIndex = Math.Max(Math.Min(index - 1, 2), 0);
-                int.TryParse(cfg.GetValue(Constants.FILE_SECTION, FileKeys.SLOT1, Constants.DEFAULT_SLOT), out index);
+                int.TryParse(cfg.ReadValue(Constants.FILE_SECTION, FileKeys.SLOT1, Constants.DEFAULT_SLOT), out index);
                 comboBox_Slot1.SelectedIndex = index;
-                int.TryParse(cfg.GetValue(Constants.FILE_SECTION, FileKeys.SLOT2, Constants.DEFAULT_SLOT), out index);
+                int.TryParse(cfg.ReadValue(Constants.FILE_SECTION, FileKeys.SLOT2, Constants.DEFAULT_SLOT), out index);
                 comboBox_Slot2.SelectedIndex = index;
-                int.TryParse(cfg.GetValue(Constants.FILE_SECTION, FileKeys.TIME_SLOT, Constants.DEFAULT_SLOT), out index);
+                int.TryParse(cfg.ReadValue(Constants.FILE_SECTION, FileKeys.TIME_SLOT, Constants.DEFAULT_SLOT), out index);
                 combobox_TimeSlot.SelectedIndex = Math.Max(Math.Min(index - 1, 2), 0);
-                combobox_Realtime_previous.Text = cfg.GetValue(Constants.FILE_SECTION, FileKeys.REALTIME_PREVIOUS, Constants.DEFAULT_REALTIME);
-                combobox_ReportTime_previous.Text = cfg.GetValue(Constants.FILE_SECTION, FileKeys.REPORT_TIME_PREVIOUS, Constants.DEFAULT_SELECTION);
-                text_DeviceId_previous.Text = cfg.GetValue(Constants.FILE_SECTION, FileKeys.DEVICE_ID_PREVIOUS, Constants.DEFAULT_DEVICE_ID).ToUpper();
-                int.TryParse(cfg.GetValue(Constants.FILE_SECTION, FileKeys.INIT_PRINT_PREVIOUS, Constants.DEFAULT_INIT_PRINT), out index);
+                combobox_Realtime_previous.Text = cfg.ReadValue(Constants.FILE_SECTION, FileKeys.REALTIME_PREVIOUS, Constants.DEFAULT_REALTIME);
+                combobox_ReportTime_previous.Text = cfg.ReadValue(Constants.FILE_SECTION, FileKeys.REPORT_TIME_PREVIOUS, Constants.DEFAULT_SELECTION);
+                text_DeviceId_previous.Text = cfg.ReadValue(Constants.FILE_SECTION, FileKeys.DEVICE_ID_PREVIOUS, Constants.DEFAULT_DEVICE_ID).ToUpper();
+                int.TryParse(cfg.ReadValue(Constants.FILE_SECTION, FileKeys.INIT_PRINT_PREVIOUS, Constants.DEFAULT_INIT_PRINT), out index);
                 comboBox_InitPrint_previous.SelectedIndex = Math.Max(Math.Min(index - 1, 2), 0);
-                text_RECVPORT_NO.Text = cfg.GetValue(Constants.FILE_SECTION, FileKeys.RECVPORT_NO, Constants.DEFAULT_VALUE);
-                text_SENDPORT_NO.Text = cfg.GetValue(Constants.FILE_SECTION, FileKeys.SENDPORT_NO, Constants.DEFAULT_PORT);
-                comboBox_WirelessProtocol.Text = cfg.GetValue(Constants.FILE_SECTION, FileKeys.WIRELESS_PROTOCOL, Constants.DEFAULT_PROTOCOL);
-                text_GWEUI.Text = cfg.GetValue(Constants.FILE_SECTION, FileKeys.GWEUI, Constants.DEFAULT_VALUE).ToUpper();
-                text_MTU.Text = cfg.GetValue(Constants.FILE_SECTION, FileKeys.MTU, Constants.DEFAULT_VALUE).ToUpper();
-                combobox_ReportInterval.Text = cfg.GetValue(Constants.FILE_SECTION, FileKeys.REPORT_INTERVAL, Constants.DEFAULT_SELECTION);
-                text_TaValue.Text = cfg.GetValue(Constants.FILE_SECTION, FileKeys.TA_VALUE, Constants.DEFAULT_VALUE);
-                combobox_Lcsatt.Text = cfg.GetValue(Constants.FILE_SECTION, FileKeys.LCSATT, Constants.DEFAULT_SELECTION);
+                text_RECVPORT_NO.Text = cfg.ReadValue(Constants.FILE_SECTION, FileKeys.RECVPORT_NO, Constants.DEFAULT_VALUE);
+                text_SENDPORT_NO.Text = cfg.ReadValue(Constants.FILE_SECTION, FileKeys.SENDPORT_NO, Constants.DEFAULT_PORT);
+                comboBox_WirelessProtocol.Text = cfg.ReadValue(Constants.FILE_SECTION, FileKeys.WIRELESS_PROTOCOL, Constants.DEFAULT_PROTOCOL);
+                text_GWEUI.Text = cfg.ReadValue(Constants.FILE_SECTION, FileKeys.GWEUI, Constants.DEFAULT_VALUE).ToUpper();
+                text_MTU.Text = cfg.ReadValue(Constants.FILE_SECTION, FileKeys.MTU, Constants.DEFAULT_VALUE).ToUpper();
+                combobox_ReportInterval.Text = cfg.ReadValue(Constants.FILE_SECTION, FileKeys.REPORT_INTERVAL, Constants.DEFAULT_SELECTION);
+                text_TaValue.Text = cfg.ReadValue(Constants.FILE_SECTION, FileKeys.TA_VALUE, Constants.DEFAULT_VALUE);
+                combobox_Lcsatt.Text = cfg.ReadValue(Constants.FILE_SECTION, FileKeys.LCSATT, Constants.DEFAULT_SELECTION);
                 if (combobox_Lcsatt.SelectedIndex < 0)
                 {
                     combobox_Lcsatt.Text =
-                        cfg.GetValue(Constants.FILE_SECTION, FileKeys.LCSATT, Constants.DEFAULT_SELECTION) + Constants.CONFIG_ERROR;
+                        cfg.ReadValue(Constants.FILE_SECTION, FileKeys.LCSATT, Constants.DEFAULT_SELECTION) + Constants.CONFIG_ERROR;
                 }
-                text_RECVPORT_NO_BACKUP.Text = cfg.GetValue(Constants.FILE_SECTION, FileKeys.RECVPORT_NO_BACKUP, Constants.DEFAULT_VALUE);
-                text_SENDPORT_NO_BACKUP.Text = cfg.GetValue(Constants.FILE_SECTION, FileKeys.SENDPORT_NO_BACKUP, Constants.DEFAULT_PORT);
-                comboBox_WirelessProtocol_BACKUP.Text = cfg.GetValue(Constants.FILE_SECTION, FileKeys.WIRELESS_PROTOCOL_BACKUP, Constants.DEFAULT_PROTOCOL);
-                text_GWEUI_BACKUP.Text = cfg.GetValue(Constants.FILE_SECTION, FileKeys.GWEUI_BACKUP, Constants.DEFAULT_VALUE).ToUpper();
-                text_MTU_BACKUP.Text = cfg.GetValue(Constants.FILE_SECTION, FileKeys.MTU_BACKUP, Constants.DEFAULT_VALUE).ToUpper();
-                combobox_ReportInterval_BACKUP.Text = cfg.GetValue(Constants.FILE_SECTION, FileKeys.REPORT_INTERVAL_BACKUP, Constants.DEFAULT_SELECTION);
-                text_TaValue_BACKUP.Text = cfg.GetValue(Constants.FILE_SECTION, FileKeys.TA_VALUE_BACKUP, Constants.DEFAULT_VALUE);
-                combobox_Lcsatt_BACKUP.Text = cfg.GetValue(Constants.FILE_SECTION, FileKeys.LCSATT_BACKUP, Constants.DEFAULT_SELECTION);
+                text_RECVPORT_NO_BACKUP.Text = cfg.ReadValue(Constants.FILE_SECTION, FileKeys.RECVPORT_NO_BACKUP, Constants.DEFAULT_VALUE);
+                text_SENDPORT_NO_BACKUP.Text = cfg.ReadValue(Constants.FILE_SECTION, FileKeys.SENDPORT_NO_BACKUP, Constants.DEFAULT_PORT);
+                comboBox_WirelessProtocol_BACKUP.Text = cfg.ReadValue(Constants.FILE_SECTION, FileKeys.WIRELESS_PROTOCOL_BACKUP, Constants.DEFAULT_PROTOCOL);
+                text_GWEUI_BACKUP.Text = cfg.ReadValue(Constants.FILE_SECTION, FileKeys.GWEUI_BACKUP, Constants.DEFAULT_VALUE).ToUpper();
+                text_MTU_BACKUP.Text = cfg.ReadValue(Constants.FILE_SECTION, FileKeys.MTU_BACKUP, Constants.DEFAULT_VALUE).ToUpper();
+                combobox_ReportInterval_BACKUP.Text = cfg.ReadValue(Constants.FILE_SECTION, FileKeys.REPORT_INTERVAL_BACKUP, Constants.DEFAULT_SELECTION);
+                text_TaValue_BACKUP.Text = cfg.ReadValue(Constants.FILE_SECTION, FileKeys.TA_VALUE_BACKUP, Constants.DEFAULT_VALUE);
+                combobox_Lcsatt_BACKUP.Text = cfg.ReadValue(Constants.FILE_SECTION, FileKeys.LCSATT_BACKUP, Constants.DEFAULT_SELECTION);
                 if (combobox_Lcsatt_BACKUP.SelectedIndex < 0)
                 {
                     combobox_Lcsatt_BACKUP.Text =
-                        cfg.GetValue(Constants.FILE_SECTION, FileKeys.LCSATT_BACKUP, Constants.DEFAULT_SELECTION) + Constants.CONFIG_ERROR;
+                        cfg.ReadValue(Constants.FILE_SECTION, FileKeys.LCSATT_BACKUP, Constants.DEFAULT_SELECTION) + Constants.CONFIG_ERROR;
                 }
                 CheckFields();
             }
@@ -787,42 +789,42 @@ namespace G3Configurator
             bool? result = dlg.ShowDialog();
             if (result == true)
             {
-                LcdConfig cfg = new LcdConfig(dlg.FileName);
+                IniFile cfg = new IniFile(dlg.FileName);
 
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.SERVER_IP_ADDR, text_ServerIpAddr.Text);
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.PARAM1, text_Param1.Text);
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.PARAM2, text_Param2.Text);
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.PARAM3, text_Param3.Text);
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.PARAM4, text_Param4.Text);
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.REALTIME_CURRENT, combobox_Realtime_current.Text);
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.REPORT_TIME_CURRENT, combobox_ReportTime_current.Text);
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.DEVICE_ID_CURRENT, text_DeviceId_current.Text.ToUpper());
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.INIT_PRINT_CURRENT, string.Format(Constants.FORMAT_NUMBER, comboBox_InitPrint_current.SelectedIndex + 1));
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.REALTIME_PREVIOUS, combobox_Realtime_previous.Text);
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.REPORT_TIME_PREVIOUS, combobox_ReportTime_previous.Text);
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.DEVICE_ID_PREVIOUS, text_DeviceId_previous.Text.ToUpper());
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.INIT_PRINT_PREVIOUS, string.Format(Constants.FORMAT_NUMBER, comboBox_InitPrint_previous.SelectedIndex + 1));
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.SLOT1, string.Format(Constants.FORMAT_NUMBER, comboBox_Slot1.SelectedIndex));
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.SLOT2, string.Format(Constants.FORMAT_NUMBER, comboBox_Slot2.SelectedIndex));
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.TIME_SLOT, string.Format(Constants.FORMAT_NUMBER, combobox_TimeSlot.SelectedIndex + 1));
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.SERVER_IP_ADDR, text_ServerIpAddr.Text);
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.PARAM1, text_Param1.Text);
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.PARAM2, text_Param2.Text);
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.PARAM3, text_Param3.Text);
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.PARAM4, text_Param4.Text);
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.REALTIME_CURRENT, combobox_Realtime_current.Text);
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.REPORT_TIME_CURRENT, combobox_ReportTime_current.Text);
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.DEVICE_ID_CURRENT, text_DeviceId_current.Text.ToUpper());
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.INIT_PRINT_CURRENT, string.Format(Constants.FORMAT_NUMBER, comboBox_InitPrint_current.SelectedIndex + 1));
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.REALTIME_PREVIOUS, combobox_Realtime_previous.Text);
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.REPORT_TIME_PREVIOUS, combobox_ReportTime_previous.Text);
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.DEVICE_ID_PREVIOUS, text_DeviceId_previous.Text.ToUpper());
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.INIT_PRINT_PREVIOUS, string.Format(Constants.FORMAT_NUMBER, comboBox_InitPrint_previous.SelectedIndex + 1));
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.SLOT1, string.Format(Constants.FORMAT_NUMBER, comboBox_Slot1.SelectedIndex));
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.SLOT2, string.Format(Constants.FORMAT_NUMBER, comboBox_Slot2.SelectedIndex));
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.TIME_SLOT, string.Format(Constants.FORMAT_NUMBER, combobox_TimeSlot.SelectedIndex + 1));
 
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.RECVPORT_NO, text_RECVPORT_NO.Text);
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.SENDPORT_NO, text_SENDPORT_NO.Text);
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.WIRELESS_PROTOCOL, comboBox_WirelessProtocol.Text);
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.GWEUI, text_GWEUI.Text.ToUpper());
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.MTU, text_MTU.Text.ToUpper());
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.REPORT_INTERVAL, combobox_ReportInterval.Text);
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.TA_VALUE, text_TaValue.Text);
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.LCSATT, combobox_Lcsatt.Text);
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.RECVPORT_NO, text_RECVPORT_NO.Text);
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.SENDPORT_NO, text_SENDPORT_NO.Text);
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.WIRELESS_PROTOCOL, comboBox_WirelessProtocol.Text);
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.GWEUI, text_GWEUI.Text.ToUpper());
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.MTU, text_MTU.Text.ToUpper());
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.REPORT_INTERVAL, combobox_ReportInterval.Text);
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.TA_VALUE, text_TaValue.Text);
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.LCSATT, combobox_Lcsatt.Text);
 
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.RECVPORT_NO_BACKUP, text_RECVPORT_NO_BACKUP.Text);
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.SENDPORT_NO_BACKUP, text_SENDPORT_NO_BACKUP.Text);
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.WIRELESS_PROTOCOL_BACKUP, comboBox_WirelessProtocol_BACKUP.Text);
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.GWEUI_BACKUP, text_GWEUI_BACKUP.Text.ToUpper());
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.MTU_BACKUP, text_MTU_BACKUP.Text.ToUpper());
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.REPORT_INTERVAL_BACKUP, combobox_ReportInterval_BACKUP.Text);
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.TA_VALUE_BACKUP, text_TaValue_BACKUP.Text);
-                cfg.SetValue(Constants.FILE_SECTION, FileKeys.LCSATT_BACKUP, combobox_Lcsatt_BACKUP.Text);
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.RECVPORT_NO_BACKUP, text_RECVPORT_NO_BACKUP.Text);
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.SENDPORT_NO_BACKUP, text_SENDPORT_NO_BACKUP.Text);
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.WIRELESS_PROTOCOL_BACKUP, comboBox_WirelessProtocol_BACKUP.Text);
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.GWEUI_BACKUP, text_GWEUI_BACKUP.Text.ToUpper());
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.MTU_BACKUP, text_MTU_BACKUP.Text.ToUpper());
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.REPORT_INTERVAL_BACKUP, combobox_ReportInterval_BACKUP.Text);
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.TA_VALUE_BACKUP, text_TaValue_BACKUP.Text);
+                cfg.WriteValue(Constants.FILE_SECTION, FileKeys.LCSATT_BACKUP, combobox_Lcsatt_BACKUP.Text);
             }
         }
 
@@ -953,7 +955,7 @@ namespace G3Configurator
             {
                 if (save)
                 {
-                    key.SetValue(Constants.REGISTRY_LANGUAGE, Translation.LanguageId, Microsoft.Win32.RegistryValueKind.String);
+                    key.SetValue(Constants.REGISTRY_LANGUAGE, LocalizationManager.LanguageId, Microsoft.Win32.RegistryValueKind.String);
                 }
                 key.Close();
             }
@@ -961,7 +963,7 @@ namespace G3Configurator
 
         void SetLanguage(string languageId)
         {
-            Translation.LanguageId = languageId;
+            LocalizationManager.LanguageId = languageId;
             SaveLanguage(true);
         }
 
@@ -982,7 +984,7 @@ namespace G3Configurator
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            string[] languageIds = Translation.GetLanguageIds();
+            string[] languageIds = LocalizationManager.GetLanguageIds();
             string languageId = null;
             Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(Constants.REGISTRY_KEY);
             if (key != null)
