@@ -20,7 +20,7 @@ namespace Localization
 
 		/// <summary>
 		/// Lookup order: the current language file. If no default was given, the default language
-		/// file; otherwise the given default. Finally DefaultValue. Null or empty node values count
+		/// file; otherwise the given default. Finally DefaultValue. An attr element with no text counts
 		/// as missing.
 		/// </summary>
 		public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
@@ -32,8 +32,8 @@ namespace Localization
 				// Example: name "OkButton" and property "Content" give
 				// languages/language/map[@name='OkButton']/attr[@name='Content'].
 				XmlNode node = doc.SelectSingleNode(string.Format(@"languages/language/map[@name='{0}']/attr[@name='{1}']", _name, _propName));
-				if (node != null && !string.IsNullOrEmpty(node.Value)) {
-					result = node.Value;
+				if (node != null && !string.IsNullOrEmpty(node.InnerText)) {
+					result = node.InnerText;
 				}
 			}
 
@@ -46,9 +46,9 @@ namespace Localization
 					if (doc != null)
 					{
 						XmlNode node = doc.SelectSingleNode(string.Format(@"languages/language/map[@name='{0}']/attr[@name='{1}']", _name, _propName));
-						if (node != null && !string.IsNullOrEmpty(node.Value))
+						if (node != null && !string.IsNullOrEmpty(node.InnerText))
 						{
-							result = node.Value;
+							result = node.InnerText;
 						}
 					}
 				}

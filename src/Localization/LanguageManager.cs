@@ -170,7 +170,7 @@ namespace Localization
 		{
 			// Index 0 is the default language. Each id is also the base name of its XML file and
 			// its flag image, e.g. "English" → English.xml and English.png.
-			return new string[] { "Deutsch", "English" };
+			return new string[] { "Deutsch", "English", "Francais" };
 		}
 
 		// Returns the current langauge id.
@@ -221,7 +221,7 @@ namespace Localization
 				}
 
 				string xmlData = string.Format(@"{0}.xml", languageId);
-				Uri xmlDataFilePath = new Uri(xmlData, UriKind.Absolute);
+				Uri xmlDataFilePath = new Uri(Path.Combine(GetAssemblyDirectory(), xmlData), UriKind.Absolute);
 				if (inDesignMode) {
 					// If we're in Visual Studio we need to specify the entire path.
 					string projectName = System.Reflection.Assembly.GetExecutingAssembly().GetName().Name;
