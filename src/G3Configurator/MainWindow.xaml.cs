@@ -882,7 +882,20 @@ namespace G3Configurator
 
         private void menuItem_language_system(object sender, RoutedEventArgs e)
         {
+            SelectLanguage(System.Threading.Thread.CurrentThread.CurrentCulture.TwoLetterISOLanguageName.ToUpper());
+        }
 
+        // Sets the language whose id equals languageId, or begins with it as a two-letter name
+        // (EN: English); with no such id the language stays.
+        void SelectLanguage(string languageId)
+        {
+            foreach (string id in LocalizationManager.GetLanguageIds())
+            {
+                if (languageId.Equals(id) || languageId.Equals(id.Substring(0, 2).ToUpper()))
+                {
+                    SetLanguage(id);
+                }
+            }
         }
 
         void SendCommand(string command)
@@ -984,7 +997,6 @@ namespace G3Configurator
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            string[] languageIds = LocalizationManager.GetLanguageIds();
             string languageId = null;
             Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(Constants.REGISTRY_KEY);
             if (key != null)
@@ -1002,13 +1014,7 @@ namespace G3Configurator
             {
                 languageId = System.Threading.Thread.CurrentThread.CurrentCulture.TwoLetterISOLanguageName.ToUpper();
             }
-            foreach (string id in languageIds)
-            {
-                if (languageId.Equals(id))
-                {
-                    SetLanguage(id);
-                }
-            }
+            SelectLanguage(languageId);
 
             using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(Constants.RESOURCE_ICON))
             {
