@@ -108,14 +108,18 @@ namespace Localization
 				// A file next to the program overrides the embedded image, e.g. e/Deutsch.png.
 				if (System.IO.File.Exists(uri.OriginalString)) {
 					try {
-						System.IO.StreamReader sr = new System.IO.StreamReader( uri.OriginalString);
-						result = new System.Windows.Media.Imaging.BitmapImage();
-						result.BeginInit();
-						result.StreamSource = sr.BaseStream;
-						result.EndInit();
+						using (System.IO.StreamReader sr = new System.IO.StreamReader( uri.OriginalString)) {
+							result = new System.Windows.Media.Imaging.BitmapImage();
+							result.BeginInit();
+							result.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
+							result.StreamSource = sr.BaseStream;
+							result.EndInit();
+						}
 					} 
 					catch
 					{
+						// A file that can't be read leaves result null, so the next step runs.
+						result = null;
 					}
 				}
 				// Exceptions are swallowed throughout. The next step runs only while result is
@@ -128,6 +132,8 @@ namespace Localization
 						System.Windows.Resources.StreamResourceInfo streamInfo = System.Windows.Application.GetResourceStream(uri);
 						result = new System.Windows.Media.Imaging.BitmapImage();
 						result.BeginInit();
+						// Read whole in EndInit, before the stream is closed.
+						result.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
 						result.StreamSource = streamInfo.Stream;
 						result.EndInit();
 						streamInfo.Stream.Close();
@@ -146,6 +152,8 @@ namespace Localization
 						System.Windows.Resources.StreamResourceInfo streamInfo = System.Windows.Application.GetResourceStream(uri);
 						result = new System.Windows.Media.Imaging.BitmapImage();
 						result.BeginInit();
+						// Read whole in EndInit, before the stream is closed.
+						result.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
 						result.StreamSource = streamInfo.Stream;
 						result.EndInit();
 						streamInfo.Stream.Close();

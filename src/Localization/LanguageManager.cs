@@ -119,6 +119,11 @@ namespace Localization
 				if (value.IsAbsoluteUri && value.IsFile) {
 					watcher.Path = System.IO.Path.GetDirectoryName(value.OriginalString);
 					watcher.Filter = System.IO.Path.GetFileName(value.OriginalString);
+					// Taken off first, so each watcher event reloads once, however often Source is set.
+					watcher.Changed -= Watcher_OnChanged;
+					watcher.Deleted -= Watcher_OnChanged;
+					watcher.Created -= Watcher_OnChanged;
+					watcher.Renamed -= Watcher_OnRenamed;
 					watcher.Changed += Watcher_OnChanged;
 					watcher.Deleted += Watcher_OnChanged;
 					watcher.Created += Watcher_OnChanged;
@@ -209,8 +214,8 @@ namespace Localization
 		/// <param name="languageId">Langauge id, e.g. first entry of the GetLanguageIds() array.</param>
 		internal void LoadLanguage(string languageId)
 		{
-			// Without a provider this has no effect and leaves currentLanguageId unchanged.
-			if (_languageDataProvider != null)
+			// Reading LanguageDataProvider creates the provider on first use, with the default language.
+			if (LanguageDataProvider != null)
 			{
 				// Determine if this code is executed in designer mode.
 				bool inDesignMode = (bool)DependencyPropertyDescriptor.FromProperty(DesignerProperties.IsInDesignModeProperty, typeof(FrameworkElement)).Metadata.DefaultValue;
@@ -229,7 +234,7 @@ namespace Localization
 						using (System.IO.StreamReader r = new System.IO.StreamReader(s))
 						{
 							string pathPrefix = r.ReadToEnd().Trim();
-							xmlDataFilePath = new Uri(Path.Combine(pathPrefix, string.Format(@"/e/{0}.xml", languageId)), UriKind.Absolute);
+							xmlDataFilePath = new Uri(Path.Combine(pathPrefix, string.Format(@"e/{0}.xml", languageId)), UriKind.Absolute);
 						}
 					}
 				}
@@ -338,8 +343,9 @@ namespace Localization
 		}
 		internal void RaisePropertyChanged(string info)
 		{
-			if (PropertyChanged_ != null) {
-				PropertyChanged_(this, new PropertyChangedEventArgs(info));
+			PropertyChangedEventHandler handler = PropertyChanged_;
+			if (handler != null) {
+				handler(this, new PropertyChangedEventArgs(info));
 			}
 		}
 		#endregion
