@@ -463,18 +463,19 @@ namespace G3Configurator
 
         void OnReceiveText(byte[] pData, int nCnt)
         {
-            int pos = Array.IndexOf(pData, (byte)0x0a);
-            if (pos >= 0)
+            // Each line of the packet is a status; the rest waits for the next packet.
+            int start = 0;
+            int pos = Array.IndexOf(pData, (byte)0x0a, 0, nCnt);
+            while (pos >= 0)
             {
-                _responsePart += System.Text.Encoding.UTF8.GetString(pData, 0, pos);
+                _responsePart += System.Text.Encoding.UTF8.GetString(pData, start, pos - start);
                 DumpStatus(_responsePart);
 
-                _responsePart = System.Text.Encoding.UTF8.GetString(pData, pos + 1, nCnt - pos - 1);
+                _responsePart = String.Empty;
+                start = pos + 1;
+                pos = Array.IndexOf(pData, (byte)0x0a, start, nCnt - start);
             }
-            else
-            {
-                _responsePart += System.Text.Encoding.UTF8.GetString(pData, 0, nCnt);
-            }
+            _responsePart += System.Text.Encoding.UTF8.GetString(pData, start, nCnt - start);
         }
 
         void UpdateStatus(string index, string text)
@@ -493,6 +494,11 @@ namespace G3Configurator
             for (var pos = 0; pos < nCnt; pos++)
             {
                 byte str = pData[pos];
+                if (_responseBufferLen == _responseBuffer.Length)
+                {
+                    // No reply is that long: drop what came without one.
+                    _responseBufferLen = 0;
+                }
                 _responseBuffer[_responseBufferLen++] = str;
                 if (str == 0x0a)
                 {
@@ -900,9 +906,9 @@ namespace G3Configurator
 
         void SendCommand(string command)
         {
-            m_pConnHid.Send(command);
-
             _isWaitingStatus = true;
+
+            m_pConnHid.Send(command);
 
             panelCommands.IsEnabled = false;
 
@@ -1022,7 +1028,7 @@ namespace G3Configurator
                 {
                     try
                     {
-                        Icon = BitmapFrame.Create(stream);
+                        Icon = BitmapFrame.Create(stream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
                     }
                     catch (Exception)
                     {
@@ -1038,6 +1044,7 @@ namespace G3Configurator
                     {
                         BitmapImage image = new BitmapImage();
                         image.BeginInit();
+                        image.CacheOption = BitmapCacheOption.OnLoad;
                         image.StreamSource = stream;
                         image.EndInit();
                         imageLogo.Source = image;
