@@ -310,40 +310,10 @@ namespace Localization
 
 		#region INotifyPropertyChanged Members
 
-		private PropertyChangedEventHandler PropertyChanged_ = null;
-		public event PropertyChangedEventHandler PropertyChanged
-		{
-			add
-			{
-				// Lock-free add: the combine is retried until no other thread replaced the
-				// delegate between the read and CompareExchange.
-				PropertyChangedEventHandler handler = PropertyChanged_;
-				PropertyChangedEventHandler newHandler;
-				do
-				{
-					newHandler = handler;
-					PropertyChangedEventHandler invokedHandler = (PropertyChangedEventHandler)PropertyChangedEventHandler.Combine(newHandler, value);
-					handler = System.Threading.Interlocked.CompareExchange(ref PropertyChanged_, invokedHandler, newHandler);
-				}
-				while (handler != newHandler);
-			}
-			remove
-			{
-				// Lock-free remove, using the same retry loop as add.
-				PropertyChangedEventHandler handler = PropertyChanged_;
-				PropertyChangedEventHandler newHandler;
-				do
-				{
-					newHandler = handler;
-					PropertyChangedEventHandler invokedHandler = (PropertyChangedEventHandler)PropertyChangedEventHandler.Remove(newHandler, value);
-					handler = System.Threading.Interlocked.CompareExchange(ref PropertyChanged_, invokedHandler, newHandler);
-				}
-				while (handler != newHandler);
-			}
-		}
+		public event PropertyChangedEventHandler PropertyChanged;
 		internal void RaisePropertyChanged(string info)
 		{
-			PropertyChangedEventHandler handler = PropertyChanged_;
+			PropertyChangedEventHandler handler = PropertyChanged;
 			if (handler != null) {
 				handler(this, new PropertyChangedEventArgs(info));
 			}
