@@ -12,9 +12,9 @@ namespace G3Configurator
             {
                 gd10.RowDefinitions[index].Height = new GridLength(index == 8 ? 0 : 24.7);
             }
-            Thickness margin = fSecutityGrid.Margin;
+            Thickness margin = fSecurityGrid.Margin;
             margin.Top = -13.5;
-            fSecutityGrid.Margin = margin;
+            fSecurityGrid.Margin = margin;
             fMandortGrid.Visibility = Visibility.Hidden;
             gdMonitorSetting.ColumnDefinitions[1].Width = new GridLength(1.03, GridUnitType.Star);
             fMandortGrid.SetValue(Grid.ColumnProperty, 1);

@@ -113,7 +113,7 @@ namespace G3Configurator
                 if (SendStatus(Fields.PASSWORD, password))
                 {
                     _isLogined = true;
-                    fSecutityGrid.IsEnabled = true;
+                    fSecurityGrid.IsEnabled = true;
                     fDetail.IsEnabled = true;
                     fDetail2.IsEnabled = true;
                     gdMonitorSetting.IsEnabled = true;
@@ -177,7 +177,7 @@ namespace G3Configurator
                                 if (_isLogined)
                                 {
                                     _isLogined = true;
-                                    fSecutityGrid.IsEnabled = true;
+                                    fSecurityGrid.IsEnabled = true;
                                     fDetail.IsEnabled = true;
                                     fDetail2.IsEnabled = true;
                                     gdMonitorSetting.IsEnabled = true;
@@ -544,7 +544,7 @@ namespace G3Configurator
             }
             return accept;
         }
-        bool CheckSegmentUInt32Empry(Border error, TextBox text)
+        bool CheckSegmentUInt32Empty(Border error, TextBox text)
         {
             bool accept = false;
             int result;
@@ -631,12 +631,12 @@ namespace G3Configurator
                     check = false;
                 }
 
-                if (!CheckSegmentUInt32Empry(error_GWEUI, text_GWEUI))
+                if (!CheckSegmentUInt32Empty(error_GWEUI, text_GWEUI))
                 {
                     check = false;
                 }
 
-                if (!CheckSegmentUInt32Empry(error_GWEUI_BACKUP, text_GWEUI_BACKUP))
+                if (!CheckSegmentUInt32Empty(error_GWEUI_BACKUP, text_GWEUI_BACKUP))
                 {
                     check = false;
                 }
@@ -856,7 +856,7 @@ namespace G3Configurator
             _logWindow.Close();
         }
 
-        private void menuItem_LogIn(object sender, RoutedEventArgs e)
+        private void menuItem_Log(object sender, RoutedEventArgs e)
         {
             _logWindow.Show();
         }
