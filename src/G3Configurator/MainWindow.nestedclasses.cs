@@ -10,13 +10,13 @@ namespace G3Configurator
         {
             public string Index;
             public string Value;
-            public MainWindow Status;
+            public MainWindow Owner;
 
             public void Execute()
             {
-                if (Status._configFields.ContainsKey(Index))
+                if (Owner._configFields.ContainsKey(Index))
                 {
-                    FrameworkElement obj = Status._configFields[Index];
+                    FrameworkElement obj = Owner._configFields[Index];
                     if (obj is TextBox)
                     {
                         Value = (obj as TextBox).Text;
@@ -26,11 +26,11 @@ namespace G3Configurator
                         ComboBox comboObj = obj as ComboBox;
                         if (Index.Equals(Fields.CONFIG10_05) || Index.Equals(Fields.CONFIG10_09))
                         {
-                            Value = Status.REALTIME_WAIT_INDEX[comboObj.SelectedIndex].ToString();
+                            Value = Owner.REALTIME_WAIT_INDEX[comboObj.SelectedIndex].ToString();
                         }
                         else if (Index.Equals(Fields.CONFIG11_06) || Index.Equals(Fields.CONFIG12_06))
                         {
-                            Value = Status.LCSATT_WAIT_INDEX[comboObj.SelectedIndex].ToString();
+                            Value = Owner.LCSATT_WAIT_INDEX[comboObj.SelectedIndex].ToString();
                         }
                         else if (Index.Equals(Fields.CONFIG11_05) || Index.Equals(Fields.CONFIG12_05))
                         {
@@ -57,11 +57,11 @@ namespace G3Configurator
         {
             public string Index;
             public string Value;
-            public MainWindow Status;
+            public MainWindow Owner;
 
             public void Execute()
             {
-                FrameworkElement obj = Status._configFields[Index];
+                FrameworkElement obj = Owner._configFields[Index];
                 if (obj is TextBox)
                 {
                     (obj as TextBox).Text = Value;
@@ -79,10 +79,10 @@ namespace G3Configurator
                         int result;
                         if (Int32.TryParse(Value, out result))
                         {
-                            index = Status.REALTIME_WAIT_INDEX.Length - 1;
-                            for (int j = 0; j < Status.REALTIME_WAIT_INDEX.Length; j++)
+                            index = Owner.REALTIME_WAIT_INDEX.Length - 1;
+                            for (int j = 0; j < Owner.REALTIME_WAIT_INDEX.Length; j++)
                             {
-                                if (result <= Status.REALTIME_WAIT_INDEX[j])
+                                if (result <= Owner.REALTIME_WAIT_INDEX[j])
                                 {
                                     index = j;
                                     break;
@@ -97,10 +97,10 @@ namespace G3Configurator
                         int result;
                         if (Int32.TryParse(Value, out result))
                         {
-                            index = Status.LCSATT_WAIT_INDEX.Length - 1;
-                            for (int j = 0; j < Status.LCSATT_WAIT_INDEX.Length; j++)
+                            index = Owner.LCSATT_WAIT_INDEX.Length - 1;
+                            for (int j = 0; j < Owner.LCSATT_WAIT_INDEX.Length; j++)
                             {
-                                if (result <= Status.LCSATT_WAIT_INDEX[j])
+                                if (result <= Owner.LCSATT_WAIT_INDEX[j])
                                 {
                                     index = j;
                                     break;

@@ -274,12 +274,12 @@ namespace G3Configurator
         }
         string QueryStatus(string index)
         {
-            ConfigInfo pData = new ConfigInfo();
-            pData.Status = this;
-            pData.Index = index;
-            pData.Value = string.Empty;
-            Dispatcher.Invoke(new Action(pData.Execute));
-            return pData.Value;
+            ConfigInfo info = new ConfigInfo();
+            info.Owner = this;
+            info.Index = index;
+            info.Value = string.Empty;
+            Dispatcher.Invoke(new Action(info.Execute));
+            return info.Value;
         }
         bool SendStatus(string index, string value)
         {
@@ -481,7 +481,7 @@ namespace G3Configurator
         void UpdateStatus(string index, string text)
         {
             ConfigUpdate update = new ConfigUpdate();
-            update.Status = this;
+            update.Owner = this;
             update.Index = index;
             update.Value = text;
             Dispatcher.Invoke(new Action(update.Execute));
