@@ -493,19 +493,19 @@ namespace G3Configurator
             _isAccept = false;
             for (var pos = 0; pos < nCnt; pos++)
             {
-                byte str = pData[pos];
+                byte received = pData[pos];
                 if (_responseBufferLen == _responseBuffer.Length)
                 {
                     // No reply is that long: drop what came without one.
                     _responseBufferLen = 0;
                 }
-                _responseBuffer[_responseBufferLen++] = str;
-                if (str == 0x0a)
+                _responseBuffer[_responseBufferLen++] = received;
+                if (received == 0x0a)
                 {
                     string text = System.Text.Encoding.ASCII.GetString(_responseBuffer, 0, _responseBufferLen);
                     if (text.EndsWith(Constants.REPLY_OK))
                     {
-                        text = text.Substring(0, text.Length - 6);
+                        text = text.Substring(0, text.Length - Constants.REPLY_OK.Length);
                         string[] args = text.Split(new char[] { '=' });
                         if (args.Length == 2)
                         {
