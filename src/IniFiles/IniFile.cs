@@ -10,7 +10,7 @@ private static extern int GetPrivateProfileString (string section, string key, s
 public IniFile (string path) {
 // Stored as a full path because the profile API resolves a bare file name against the Windows
 // directory, not the working directory.
-iniPath = new System.IO.FileInfo(path).FullName.ToString();
+iniPath = new System.IO.FileInfo(path).FullName;
 }
 public string ReadValue (string section, string key, string defaultValue) {
 // Values of 255 characters or more come back cut short, so the size passed on the next line must
