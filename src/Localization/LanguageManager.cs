@@ -295,8 +295,7 @@ namespace Localization
 					_languageDataProviderDefault.IsAsynchronous = false;
 					// The fallback always uses the default language, whatever the current one is,
 					// and is created only once.
-					Uri xmlDataFileThis = new Uri(string.Format(@"{0}.xml", _DefaultLanguageId), UriKind.Relative);
-					_languageDataProviderDefault.Source = xmlDataFileThis;
+					_languageDataProviderDefault.Source = new Uri(string.Format(@"{0}.xml", _DefaultLanguageId), UriKind.Relative);
 				}
 				return _languageDataProviderDefault;
 			}
